@@ -370,6 +370,15 @@ namespace Ads
             srAdsSearchRunner.Start();
 		}
         delegate void FillResultsTreeViewMethodInvoker(TreeNode[] nodes);
+        void FillResultsTreeView(TreeNode[] nodes)
+        {
+            // Called on the search thread. After a failed search nodes is null and the tree
+            // stays empty.
+            if (nodes != null)
+            {
+                srtvResults.Invoke(new FillResultsTreeViewMethodInvoker(srtvResults.Nodes.AddRange), new object[] { nodes });
+            }
+        }
 
         private void srAdsSearchRunner_SearchInformationUpdate(string info)
 		{
