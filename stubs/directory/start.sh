@@ -2,7 +2,7 @@
 # Stand-in for the domain's directory server: loads example.ldif into a fresh database in a
 # temporary folder and starts slapd on 127.0.0.1 in the background. A running one is left alone.
 here=$(cd "$(dirname "$0")" && pwd)
-port=${ADS_LDAP_PORT:-3890}
+port=3890
 answers() { (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null; }
 if ! answers; then
     db=$(mktemp -d)
