@@ -395,9 +395,11 @@ namespace Ads
 			SetStatus("Ready.");
 		}
 
+        delegate void ShowExceptionMethodInvoker(string message, Exception x);
         private void srAdsSearchRunner_SearchError(SearchRunner sender, Exception x)
 		{
-			AdsMain.ShowException("Search failed.", x);
+            // Raised on the search thread; the box is shown on the form's thread, as the status is.
+			Invoke(new ShowExceptionMethodInvoker(AdsMain.ShowException), new object[] { "Search failed.", x });
         }
 
         private void cmiExpandSelected_Click(object sender, System.EventArgs e)

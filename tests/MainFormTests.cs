@@ -40,6 +40,41 @@ public class MainFormTests
     }
 
     [Fact]
+    public void FailedSearchShowsTheErrorBoxAndReturnsToReady()
+    {
+        using (MainForm form = new MainForm())
+        {
+            form.Show();
+            TreeView tree = SearchTests.Find<SearchResultsTreeView>(form);
+            StatusBar status = SearchTests.Find<StatusBar>(form);
+            PropertyGrid grid = SearchTests.Find<PropertyGrid>(form);
+            ((ActiveDirectorySearcher)grid.SelectedObject).Domain = "localhost:1";
+            string box = null;
+            Timer closer = new Timer { Interval = 100 };
+            closer.Tick += delegate
+            {
+                foreach (Form open in Application.OpenForms)
+                    if (open != form)
+                    {
+                        // A box on the search thread disables the form from there; the grid then
+                        // reads the searcher off its thread, which kills the program under Mono.
+                        box = open.InvokeRequired ? "shown on the search thread" : open.Text;
+                        open.BeginInvoke(new MethodInvoker(open.Close));
+                        break;
+                    }
+            };
+            closer.Start();
+
+            form.Menu.MenuItems[0].MenuItems[0].PerformClick();
+            SearchTests.Pump(() => box != null && status.Text == "Ready.");
+            closer.Stop();
+
+            Assert.EndsWith("Critical Error", box);
+            Assert.Empty(tree.Nodes);
+        }
+    }
+
+    [Fact]
     public void ExitFromFileMenuClosesTheWindow()
     {
         MainForm form = new MainForm();
