@@ -58,7 +58,7 @@ namespace Ads
                 // entry from the current fields, always passing the account as the user name.
                 return new DirectoryEntry(
                     string.Format("LDAP://{0}", strDomain),
-                    string.Format("{0}/{1}", strDomain, strAccount),
+                    string.Format("{0}\\{1}", strDomain, strAccount),
                     strPassword, atAuthType);
             }
         }
@@ -69,7 +69,7 @@ namespace Ads
             {
                 base.SearchRoot = new DirectoryEntry(
                     string.Format("LDAP://{0}", strDomain),
-                    string.Format("{0}/{1}", strDomain, strAccount),
+                    string.Format("{0}\\{1}", strDomain, strAccount),
                     strPassword, atAuthType);
             }
             else
@@ -354,13 +354,22 @@ namespace Ads
             // Get search nodes
             SetSearchRoot();
             RaizeSearchInfoEvent("Starting search...");
-            SearchResultCollection resultsCollection = base.FindAll();
-            RaizeSearchInfoEvent("Creating search results...");
-
-            // Get all entries
-            foreach (SearchResult srResult in resultsCollection)
+            using (SearchResultCollection resultsCollection = base.FindAll())
             {
-                ParsedNodes.Add(GetNodeFromDirectoryEntry(srResult.GetDirectoryEntry(), 0));
+                RaizeSearchInfoEvent("Creating search results...");
+
+                // Get all entries
+                ArrayList ResultEntries = new ArrayList();
+                foreach (SearchResult srResult in resultsCollection)
+                {
+                    DirectoryEntry deResult = srResult.GetDirectoryEntry();
+                    ResultEntries.Add(deResult);
+                    ParsedNodes.Add(GetNodeFromDirectoryEntry(deResult, 0));
+                }
+
+                // Entries of one search may share a connection, so none is closed before all are read.
+                foreach (DirectoryEntry deResult in ResultEntries)
+                    deResult.Dispose();
             }
             RaizeSearchInfoEvent("Search complete.");
 

@@ -20,7 +20,8 @@ namespace Ads {
         #region Overrides
         protected override void Dispose(bool disposing) {
             this.tnaResult = null;
-            if (this.adsSearcher != null) {
+            // From the finalizer (disposing false) the searcher may already be finalized itself.
+            if (disposing && this.adsSearcher != null) {
                 this.adsSearcher.Dispose();
             }
             base.Dispose(disposing);
@@ -57,14 +58,18 @@ namespace Ads {
             try {
                 this.tnaResult = adsSearcher.Search();
             } catch (Exception x) {
-                if (this.SearchError != null) {
+                // An error raised while Stop aborts the thread is the cancel, not a failure.
+                if (this.SearchError != null && (Thread.CurrentThread.ThreadState & ThreadState.AbortRequested) == 0) {
                     this.SearchError(this, x);
                 }
             }
             finally {
                 // Cleared before SearchComplete is raised, so handlers already see
-                // IsStillSearching as false.
-                this.thrSearchThreadHandle = null;
+                // IsStillSearching as false. Only this thread's own handle: after a Stop, a new
+                // Start may already have set the next one.
+                if (this.thrSearchThreadHandle == Thread.CurrentThread) {
+                    this.thrSearchThreadHandle = null;
+                }
             }
 
             // Raised after both success and failure; after a failure SearchError comes first and

@@ -1,4 +1,6 @@
 using System;
+using System.DirectoryServices;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Ads;
@@ -28,6 +30,13 @@ public class SearchTests
         Assert.True(done());
     }
 
+    // Established connections to the stand-in's port, 3890 (0F32), in Linux's table.
+    static int OpenDirectoryConnections()
+    {
+        return File.ReadAllLines("/proc/net/tcp").Select(l => l.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
+            .Count(f => f[2].EndsWith(":0F32") && f[3] == "01");
+    }
+
     [Fact]
     public void StartSearchFromFileMenuListsTheComputers()
     {
@@ -38,10 +47,18 @@ public class SearchTests
             StatusBar status = Find<StatusBar>(form);
             Assert.NotNull(form.Icon);
             Assert.Equal(18, tree.ImageList.Images.Count);
-            ((ActiveDirectorySearcher)Find<PropertyGrid>(form).SelectedObject).Domain = Domain;
+            ActiveDirectorySearcher searcher = (ActiveDirectorySearcher)Find<PropertyGrid>(form).SelectedObject;
+            searcher.Domain = Domain;
+            int open = OpenDirectoryConnections();
 
             form.Menu.MenuItems[0].MenuItems[0].PerformClick();
             Pump(() => status.Text == "Ready." && tree.Nodes.Count > 0);
+
+            // The search closes its connection to the directory.
+            Assert.Equal(open, OpenDirectoryConnections());
+            // The grid's Account logs in as Domain\Account, in the grid and in the search.
+            foreach (DirectoryEntry root in new[] { searcher.SearchRoot, ((DirectorySearcher)searcher).SearchRoot })
+                Assert.Equal(Domain + @"\searchuser", root.Username);
 
             string[] names = tree.Nodes.Cast<TreeNode>().Select(n => n.Text.ToLower()).OrderBy(n => n).ToArray();
             Assert.Equal(new[] { "cn=srv01", "cn=ws01", "cn=ws02" }, names);
