@@ -32,7 +32,7 @@ namespace Ads
         /// <summary>
         /// With no subscribers the message is dropped.
         /// </summary>
-        private void RaizeSearchInfoEvent(string info)
+        private void RaiseSearchInfoEvent(string info)
         {
             if (SearchInfo != null)
             {
@@ -159,8 +159,8 @@ namespace Ads
                 TreeNode tn = new TreeNode("Children", 6, 8);
 
                 // Gather all children info
-                foreach (DirectoryEntry childen in cde.Children)
-                    tn.Nodes.Add(GetNodeFromDirectoryEntry(childen, currentLevel + 1));
+                foreach (DirectoryEntry child in cde.Children)
+                    tn.Nodes.Add(GetNodeFromDirectoryEntry(child, currentLevel + 1));
 
                 return tn;
             }
@@ -273,7 +273,7 @@ namespace Ads
                 TreeNode root = new TreeNode("Properties", 3, 5);
 
                 // Gather all properties of current entry
-                foreach (string PropertyToSearch in de.Properties.PropertyNames)
+                foreach (string PropertyName in de.Properties.PropertyNames)
                 {
                     TreeNode PropertyNode;
                     {
@@ -281,18 +281,18 @@ namespace Ads
                         // and the loop goes on.
                         try
                         {
-                            PropertyNode = new TreeNode(PropertyToSearch, 15, 17);
+                            PropertyNode = new TreeNode(PropertyName, 15, 17);
 
                             // Each value of a multi-valued property becomes its own child node.
-                            foreach (object ValueCollection in de.Properties[PropertyToSearch])
+                            foreach (object PropertyValue in de.Properties[PropertyName])
                             {
                                 PropertyNode.Nodes.Add(new TreeNode(
-                                    ValueCollection.ToString(), 12, 14));
+                                    PropertyValue.ToString(), 12, 14));
                             }
                         }
                         catch (Exception g)
                         {
-                            PropertyNode = new TreeNode(PropertyToSearch + ": <ERROR>: " + g.Message, 16, 16);
+                            PropertyNode = new TreeNode(PropertyName + ": <ERROR>: " + g.Message, 16, 16);
                         }
                     }
                     root.Nodes.Add(PropertyNode);
@@ -313,7 +313,7 @@ namespace Ads
             try
             {
                 string strName = (de.Name == null) ? "<UNNAMED>" : de.Name;
-                RaizeSearchInfoEvent("Creating " + strName + " entry...");
+                RaiseSearchInfoEvent("Creating " + strName + " entry...");
 
                 // Create new node
                 TreeNode tn = new TreeNode(strName, 0, 2);
@@ -324,11 +324,11 @@ namespace Ads
                 // Add directory entry properties
                 tn.Nodes.Add(GetPropertiesFromDirectoryEntry(de));
 
-                // Add directory entry childen
+                // Add directory entry children
                 tn.Nodes.Add(GetChildrenOfDirectoryEntry(de, currentLevel));
 
                 // set complete
-                RaizeSearchInfoEvent(strName + " added.");
+                RaiseSearchInfoEvent(strName + " added.");
                 return tn;
             }
             catch (Exception y)
@@ -346,17 +346,17 @@ namespace Ads
         /// </summary>
         public TreeNode[] Search()
         {
-            RaizeSearchInfoEvent("Initializing...");
+            RaiseSearchInfoEvent("Initializing...");
 
             // Parse entry point
             ArrayList ParsedNodes = new ArrayList();
 
             // Get search nodes
             SetSearchRoot();
-            RaizeSearchInfoEvent("Starting search...");
+            RaiseSearchInfoEvent("Starting search...");
             using (SearchResultCollection resultsCollection = base.FindAll())
             {
-                RaizeSearchInfoEvent("Creating search results...");
+                RaiseSearchInfoEvent("Creating search results...");
 
                 // Get all entries
                 ArrayList ResultEntries = new ArrayList();
@@ -371,7 +371,7 @@ namespace Ads
                 foreach (DirectoryEntry deResult in ResultEntries)
                     deResult.Dispose();
             }
-            RaizeSearchInfoEvent("Search complete.");
+            RaiseSearchInfoEvent("Search complete.");
 
             // ToArray with the element type yields a TreeNode[] rather than an object[], so the
             // cast holds.
