@@ -35,7 +35,7 @@ namespace Ads
         private System.Windows.Forms.MenuItem cmiExpandAll;
         private System.Windows.Forms.MenuItem cmiExpandSelected;
         private System.Windows.Forms.ContextMenu cmResultActions;
-        private System.Windows.Forms.MenuItem cmiExpandCollapse;
+        private System.Windows.Forms.MenuItem cmiSeparatorExpandCollapse;
         private System.Windows.Forms.MenuItem cmiCollapseAll;
         private System.Windows.Forms.MenuItem cmiCollapseSelected;
         private System.Windows.Forms.MenuItem cmiExpandSelectedRecursive;
@@ -89,7 +89,7 @@ namespace Ads
             this.cmiExpandSelected = new System.Windows.Forms.MenuItem();
             this.cmiExpandSelectedRecursive = new System.Windows.Forms.MenuItem();
             this.cmiExpandAll = new System.Windows.Forms.MenuItem();
-            this.cmiExpandCollapse = new System.Windows.Forms.MenuItem();
+            this.cmiSeparatorExpandCollapse = new System.Windows.Forms.MenuItem();
             this.cmiCollapseAll = new System.Windows.Forms.MenuItem();
             this.cmiCollapseSelected = new System.Windows.Forms.MenuItem();
             this.mmMenu = new System.Windows.Forms.MainMenu();
@@ -181,7 +181,7 @@ namespace Ads
             this.cmiExpandSelected,
             this.cmiExpandSelectedRecursive,
             this.cmiExpandAll,
-            this.cmiExpandCollapse,
+            this.cmiSeparatorExpandCollapse,
             this.cmiCollapseAll,
             this.cmiCollapseSelected});
             // 
@@ -203,10 +203,10 @@ namespace Ads
             this.cmiExpandAll.Text = "Expand All";
             this.cmiExpandAll.Click += new System.EventHandler(this.cmiExpandAll_Click);
             // 
-            // cmiExpandCollapse
+            // cmiSeparatorExpandCollapse
             // 
-            this.cmiExpandCollapse.Index = 3;
-            this.cmiExpandCollapse.Text = "-";
+            this.cmiSeparatorExpandCollapse.Index = 3;
+            this.cmiSeparatorExpandCollapse.Text = "-";
             // 
             // cmiCollapseAll
             // 
