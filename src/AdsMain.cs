@@ -70,12 +70,12 @@ namespace Ads
                 try
                 {
                     Application.Run(new MainForm());
-                    return 0;
+                    return (int)ExecutionResult.OK;
                 }
                 catch (Exception x)
                 {
                     if (ShowFatalError(x) == DialogResult.Cancel)
-                        return -1;
+                        return (int)ExecutionResult.RestartCancelledByUser;
                 }
             }
         }
